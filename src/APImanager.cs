@@ -153,8 +153,8 @@ public class APImanager : MonoBehaviour
     /// </summary>
     public static bool isFetching = false;
 
-    // Base URL of the API
-    public static readonly string baseURL = "https://game-api.example";
+    // Base URL of the API; the environment variable GAME_API_URL points it elsewhere
+    public static readonly string baseURL = Environment.GetEnvironmentVariable("GAME_API_URL") ?? "https://game-api.example";
     public static int nextReviveCost = 1;
 
 
