@@ -34,4 +34,15 @@ public class AudioButton : MonoBehaviour
                 image.sprite = muteMusicDeactive;
         }
     }
+
+    /// <summary>
+    /// Called by the button's onClick: turns over the flag this button shows.
+    /// </summary>
+    public void ToggleMute()
+    {
+        if (this.gameObject.name == "MuteSFX")
+            GameValues.isSFXmuted = !GameValues.isSFXmuted;
+        else
+            GameValues.isMusicMuted = !GameValues.isMusicMuted;
+    }
 }
