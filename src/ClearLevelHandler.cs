@@ -111,8 +111,8 @@ public class ClearLevelHandler : MonoBehaviour
         APImanager.isFetching = false;
     }
     /// <summary>
-    /// In normal mode the scene loads at once, so the upload coroutine started just before may not
-    /// finish on this object; other modes skip the upload entirely.
+    /// In normal mode the menu loads once the upload has finished; other modes skip the upload and
+    /// load it at once.
     /// </summary>
     public void GoToMainMenu(string winOrLos){
 
@@ -121,8 +121,10 @@ public class ClearLevelHandler : MonoBehaviour
         {
             StartCoroutine(HandleGoToMainMenu(winOrLos));
         }
-
-        SceneManager.LoadScene("MainMenu");
+        else
+        {
+            SceneManager.LoadScene("MainMenu");
+        }
     }
 
     /// <summary>
