@@ -28,14 +28,14 @@ public static class Scenes
         GameObject profile = Make("Profile", canvas, false);
         GameObject levelSelection = Make("LevelSelection", canvas, false);
         GameObject leaderBoardPanel = Make("LeaderBoardPanel", canvas, false);
-        Button("PlayButton", startMenu, () => { levelSelection.SetActive(true); startMenu.SetActive(false); });
-        Button("ProfileButton", startMenu, () => { profile.SetActive(true); startMenu.SetActive(false); });
+        Button("PlayButton", startMenu, () => levelSelection.SetActive(true));
+        Button("ProfileButton", startMenu, () => profile.SetActive(true));
         Button("LeaderBoardButton", startMenu, () => leaderBoardPanel.SetActive(true));
         Button("LogoutButton", startMenu, dialogs.ShowComfirmLogoutDialog);
         Button("QuitButton", startMenu, dialogs.ShowConfirmeQuitGame);
         Button("StatsButton", profile, dialogs.ShowStatsDialog);
         Button("DepositeButton", profile, dialogs.ShowDepositeDialog);
-        Button("CloseProfile", profile, () => { profile.SetActive(false); startMenu.SetActive(true); });
+        Button("CloseProfile", profile, () => profile.SetActive(false));
 
         // Level selection: three pages of three rows, filled by PageManager from the prefabs.
         Sprite[] digits = Enumerable.Range(0, 10).Select(n => Sprite("Digit" + n)).ToArray();
@@ -67,7 +67,7 @@ public static class Scenes
             Set(pages, "Available" + section, Text(section + "Available", page, ""));
             Set(pages, section + "Coins", Text(section + "Coins", page, ""));
         }
-        Button("CloseLevelSelection", levelSelection, () => { levelSelection.SetActive(false); startMenu.SetActive(true); });
+        Button("CloseLevelSelection", levelSelection, () => levelSelection.SetActive(false));
 
         // Leaderboard: the rows go under Content, which holds LeaderBoard.
         GameObject row = Make("LeaderBoardRow", prefabs);

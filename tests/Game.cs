@@ -24,7 +24,7 @@ static class Game
         Environment.SetEnvironmentVariable("GAME_API_URL", url);
         string bin = AppContext.BaseDirectory;
         string root = bin.Substring(0, bin.LastIndexOf("/tests/"));
-        string dll = Path.Combine(root, "stubs/GameServer/bin", new DirectoryInfo(bin).Parent.Parent.Name, "net10.0/GameServer.dll");
+        string dll = Path.Combine(root, "stubs/GameServer/bin", new DirectoryInfo(Path.TrimEndingDirectorySeparator(bin)).Parent.Name, "net10.0/GameServer.dll");
         server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {url}") { RedirectStandardOutput = true });
         server.OutputDataReceived += (sender, line) => { lock (serverOutput) serverOutput.Add(line.Data); };
         server.BeginOutputReadLine();
@@ -99,10 +99,10 @@ static class Game
     /// <summary>
     /// Starts afresh and signs a new user in through the e-mail and code dialogs.
     /// </summary>
-    public static string SignIn(string email = null)
+    public static string SignIn(params string[] args)
     {
-        email = email ?? NewEmail();
-        Start();
+        string email = NewEmail();
+        Start(false, args);
         Do("type Email " + email, "click SubmitEmail");
         return Do("type Code " + CodeFor(email), "click SubmitCode");
     }
@@ -110,9 +110,9 @@ static class Game
     /// <summary>
     /// Signs in and starts the level from the level selection.
     /// </summary>
-    public static string Play(int level = 1)
+    public static string Play(int level = 1, params string[] args)
     {
-        SignIn();
+        SignIn(args);
         return Do("click PlayButton", "click LevelButton(Clone) " + level);
     }
 
@@ -133,7 +133,14 @@ static class Game
     {
         string email = NewEmail();
         Post("/otp", new JObject { ["email"] = email }, null);
-        string token = (string)Post("/otp/verify", new JObject { ["email"] = email, ["otp"] = CodeFor(email) }, null)["sesstion"]["accessToken"];
+        AddCoins((string)Post("/otp/verify", new JObject { ["email"] = email, ["otp"] = CodeFor(email) }, null)["sesstion"]["accessToken"], coins);
+    }
+
+    /// <summary>
+    /// The coins collected in one game, sent straight to the server for the session's user.
+    /// </summary>
+    public static void AddCoins(string token, int coins)
+    {
         string id = (string)Post("/game", new JObject { ["level"] = 1 }, token)["game"]["id"];
         JArray coinList = new JArray(Enumerable.Range(0, coins).Select(c => new JObject { ["section"] = "moon" }));
         Send(HttpMethod.Put, "/game/" + id, new JObject { ["state"] = new JObject { ["coinsColectedInLevel"] = coinList, ["levelsCleard"] = new JArray() } }, token);

@@ -82,9 +82,10 @@ namespace UnityEngine
         // handled its answer, and the screen is printed again.
         static string Frames()
         {
+            int answers = SceneManager.answersHandled;
             SceneManager.Frame();
             string screens = Show();
-            if (!SceneManager.Busy)
+            if (!SceneManager.Busy && answers == SceneManager.answersHandled)
                 return screens;
             while (SceneManager.Busy && !quit)
             {

@@ -16,7 +16,7 @@ namespace UnityEngine.SceneManagement
         internal static List<GameObject> roots = new List<GameObject>();
         internal static List<GameObject> destroyQueue = new List<GameObject>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
-        internal static int frameCount;
+        internal static int frameCount, answersHandled;
         internal static bool loading;
         static Scene activeScene;
         static string sceneToLoad;
@@ -63,7 +63,11 @@ namespace UnityEngine.SceneManagement
                     b.Call("Update");
             foreach (Coroutine c in coroutines.ToList())
                 if (c.owner != null && c.Ready)
+                {
+                    if (c.waitingFor is AsyncOperation)
+                        answersHandled++;
                     c.Step();
+                }
             coroutines.RemoveAll(c => c.done || c.owner == null);
             EndOfFrame();
         }
