@@ -87,12 +87,15 @@ namespace UnityEngine
             string screens = Show();
             if (!SceneManager.Busy && answers == SceneManager.answersHandled)
                 return screens;
-            while (SceneManager.Busy && !quit)
+            do
             {
-                Thread.Sleep(5);
+                while (SceneManager.Busy && !quit)
+                {
+                    Thread.Sleep(5);
+                    SceneManager.Frame();
+                }
                 SceneManager.Frame();
-            }
-            SceneManager.Frame();
+            } while (SceneManager.Busy && !quit);
             return screens + Show();
         }
 

@@ -42,10 +42,10 @@ namespace UnityEngine.SceneManagement
             return roots.ToList().SelectMany(o => o.GetComponentsInChildren<MonoBehaviour>());
         }
 
-        // A request is under way while a live coroutine waits on it.
+        // A request is under way while a live coroutine waits on it, or on a coroutine that does.
         internal static bool Busy
         {
-            get { return coroutines.Any(c => c.owner != null && c.waitingFor is AsyncOperation); }
+            get { return coroutines.Any(c => c.owner != null && (c.waitingFor is AsyncOperation || c.waitingFor is Coroutine)); }
         }
 
         // Start once before a behaviour's first Update, Update every frame while active, then the
