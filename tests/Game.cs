@@ -116,14 +116,9 @@ static class Game
         return Do("click PlayButton", "click LevelButton(Clone) " + level);
     }
 
-    public static T Find<T>(string name)
-    {
-        return GameObject.Find(name).GetComponent<T>();
-    }
-
     public static string Text(string name)
     {
-        return Find<Text>(name).text;
+        return GameObject.Find(name).GetComponent<Text>().text;
     }
 
     /// <summary>

@@ -213,7 +213,7 @@ public class MainMenuTests
         Assert.NotEqual(owner, rows.GetChild(1).GetComponent<Image>().color);
 
         Game.Do("click CloseLeaderBoard");
-        Assert.Equal(0, rows.childCount);
+        Assert.Empty(rows);
     }
 
     [Fact]
@@ -226,7 +226,7 @@ public class MainMenuTests
         Game.Do("click LeaderBoardButton");
 
         Transform rows = GameObject.Find("Content").transform;
-        Assert.Equal(11, rows.childCount);
+        Assert.Equal(11, rows.Cast<Transform>().Count());
         Assert.True(int.Parse(rows.GetChild(0).GetChild(0).GetComponent<Text>().text) > 10);
         Assert.Equal(APImanager.user.username, rows.GetChild(0).GetChild(1).GetComponent<Text>().text);
         Assert.Equal("1ST", rows.GetChild(1).GetChild(0).GetComponent<Text>().text);

@@ -91,7 +91,7 @@ namespace UnityEngine
         public static int height { get; internal set; } = 1080;
     }
 
-    public class Camera : Behaviour
+    public class Camera : Component
     {
         public Rect rect = new Rect(0, 0, 1, 1);
 
@@ -198,7 +198,7 @@ namespace UnityEngine
     {
     }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : Component
     {
         public AudioClip clip;
         public bool mute;

@@ -191,11 +191,6 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         public Transform parent { get; private set; }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public Transform root
         {
             get { return parent == null ? this : parent.root; }
@@ -237,11 +232,7 @@ namespace UnityEngine
         public Vector2 sizeDelta;
     }
 
-    public class Behaviour : Component
-    {
-    }
-
-    public class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Component
     {
         internal bool awoken, started;
 

@@ -54,7 +54,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public class Button : Behaviour
+    public class Button : Component
     {
         public class ButtonClickedEvent : UnityEvent
         {
@@ -72,7 +72,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Behaviour
+    public class InputField : Component
     {
         public class OnChangeEvent : UnityEvent<string>
         {
@@ -95,13 +95,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : Behaviour
+    public class Text : Component
     {
         public string text = "";
         public Color color = Color.white;
     }
 
-    public class Image : Behaviour
+    public class Image : Component
     {
         public Sprite sprite;
         public Color color = Color.white;
