@@ -336,9 +336,8 @@ public class APImanager : MonoBehaviour
                 otpValid = false;
                 sesstion = null;
                 user = null;
-                // Back on the email step, so the invalid-code notice stays hidden until the verify
-                // step is shown again.
-                currentStep = "email";
+                // The verify step stays, so the invalid-code notice shows and the code can be retried.
+                currentStep = "verify";
                 SaveSession();
             }
             else

@@ -47,7 +47,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void AWrongCodeGoesBackToTheEmailStepAndTheNoticeShowsOnTheNextTry()
+    public void AWrongCodeShowsTheNoticeAndTheCodeCanBeTriedAgain()
     {
         string email = Game.NewEmail();
         Game.Start();
@@ -55,11 +55,13 @@ public class MainMenuTests
         string wrong = Game.CodeFor(email) == "000000" ? "111111" : "000000";
 
         string screen = Game.Do("type Code " + wrong, "click SubmitCode");
-        Assert.Contains("EmailDialog", screen);
-        Assert.DoesNotContain("VerifyDialog", screen);
+        Assert.Contains("InvalidCodeText \"Invalid code\"", screen);
+        Assert.DoesNotContain("EmailDialog", screen);
         Assert.Null(APImanager.sesstion);
 
-        Assert.Contains("InvalidCodeText \"Invalid code\"", Game.Do("click SubmitEmail"));
+        Assert.DoesNotContain("InvalidCode", Game.Do("type Code " + Game.CodeFor(email)));
+        Assert.DoesNotContain("VerifyDialog", Game.Do("click SubmitCode"));
+        Assert.NotNull(APImanager.sesstion);
     }
 
     [Fact]
