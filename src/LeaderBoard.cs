@@ -16,6 +16,8 @@ public class LeaderBoard : MonoBehaviour
     [SerializeField] Color defaultColor, ownerColor;
 
     private float leaderboarditemHeight = 75f;
+    // The container height the scene gives, set back when the board closes.
+    private float startHeight;
 
     private LeaderBoardResponse leaderBoardResponse;
     [SerializeField] GameObject Loading;
@@ -24,6 +26,7 @@ public class LeaderBoard : MonoBehaviour
     /// A new request runs each time the board opens, since OnDisable removes the old rows.
     /// </summary>
     private void OnEnable() {
+        startHeight = GetComponent<RectTransform>().sizeDelta.y;
         StartCoroutine(FetchLeaderBoard());
     }
 
@@ -74,6 +77,7 @@ public class LeaderBoard : MonoBehaviour
         {
             Destroy(child.gameObject);
         }
+        GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, startHeight);
     }
 
     /// <summary>
@@ -142,7 +146,7 @@ public class LeaderBoard : MonoBehaviour
             leaderBoardItemObject.transform.GetChild(2).GetComponent<Text>().text = FormatValue(leaderBoardResponse.leaderboard[i].coinsBalance);
 
             // Grows the container height by 75 per listed row; the extra current-user row does not
-            // add height, and the height is never reset, so it keeps growing on each reopen.
+            // add height. OnDisable sets the height back.
             GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, GetComponent<RectTransform>().sizeDelta.y + leaderboarditemHeight);
         }        
     }

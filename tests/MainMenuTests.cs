@@ -216,6 +216,8 @@ public class MainMenuTests
 
         Game.Do("click CloseLeaderBoard");
         Assert.Empty(rows);
+        Game.Do("click LeaderBoardButton");
+        Assert.Equal(75 * rows.Cast<Transform>().Count(), ((RectTransform)rows).sizeDelta.y);
     }
 
     [Fact]
