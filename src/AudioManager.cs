@@ -71,7 +71,8 @@ public class AudioManager : MonoBehaviour
 
     public void StopMusic()
     {
-        musicSource.mute = true;
+        // Stopped, not muted: UpdateMuteState sets the mute flag from GameValues every frame.
+        musicSource.Stop();
     }
     public void PlaySFX(string name)
     {

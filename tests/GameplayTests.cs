@@ -111,9 +111,9 @@ public class GameplayTests
         Assert.True(audio.sfxSource.isPlaying);
 
         audio.StopMusic();
-        Assert.True(audio.musicSource.mute);
         GameValues.isSFXmuted = true;
         Game.Do("click Coin");
+        Assert.False(audio.musicSource.isPlaying);
         Assert.False(audio.musicSource.mute);
         Assert.True(audio.sfxSource.mute);
     }

@@ -213,5 +213,10 @@ namespace UnityEngine
         {
             isPlaying = true;
         }
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
     }
 }
