@@ -285,13 +285,14 @@ namespace UnityEngine
             this.routine = routine;
         }
 
-        // `yield return null` resumes next frame, a web request when it is done, a Coroutine when it ends.
+        // `yield return null` resumes next frame, a web request when it is done (no sooner than next
+        // frame), a Coroutine when it ends.
         internal bool Ready
         {
             get
             {
                 if (waitingFor is AsyncOperation operation)
-                    return operation.isDone;
+                    return steppedIn < SceneManager.frameCount && operation.isDone;
                 if (waitingFor is Coroutine other)
                     return other.done || other.owner == null;
                 return steppedIn < SceneManager.frameCount;

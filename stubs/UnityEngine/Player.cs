@@ -51,6 +51,7 @@ namespace UnityEngine
         public static string Input(string line)
         {
             string said = "";
+            Action input = null;
             string[] words = line.Trim().Split(' ', 3);
             if (words[0] == "click" && words.Length > 1)
             {
@@ -61,7 +62,7 @@ namespace UnityEngine
                 else if (!button.interactable)
                     said = words[1] + " is not interactable\n";
                 else
-                    Safely(button.onClick.Invoke);
+                    input = button.onClick.Invoke;
             }
             else if (words[0] == "type" && words.Length > 1)
             {
@@ -69,21 +70,22 @@ namespace UnityEngine
                 if (field == null)
                     said = "No active input field " + words[1] + "\n";
                 else
-                    Safely(() => field.text = words.Length > 2 ? words[2] : "");
+                    input = () => field.text = words.Length > 2 ? words[2] : "";
             }
             else
             {
                 said = "Type `click NAME [N]` or `type NAME TEXT`\n";
             }
-            return said + Frames();
+            return said + Frames(input);
         }
 
-        // One frame and the screen; while a request is under way, frames run until the scripts have
+        // One frame, with the input handled in it as the engine's event system does in Update, and the
+        // screen; while a request is under way, frames run until the scripts have
         // handled its answer, and the screen is printed again.
-        static string Frames()
+        static string Frames(Action input = null)
         {
             int answers = SceneManager.answersHandled;
-            SceneManager.Frame();
+            SceneManager.Frame(input == null ? null : () => Safely(input));
             string screens = Show();
             if (!SceneManager.Busy && answers == SceneManager.answersHandled)
                 return screens;

@@ -48,9 +48,9 @@ namespace UnityEngine.SceneManagement
             get { return coroutines.Any(c => c.owner != null && (c.waitingFor is AsyncOperation || c.waitingFor is Coroutine)); }
         }
 
-        // Start once before a behaviour's first Update, Update every frame while active, then the
-        // coroutines; destroys and a scene load take effect at the end of the frame.
-        internal static void Frame()
+        // Start once before a behaviour's first Update, the player's input, Update every frame while
+        // active, then the coroutines; destroys and a scene load take effect at the end of the frame.
+        internal static void Frame(System.Action input = null)
         {
             frameCount++;
             foreach (MonoBehaviour b in Behaviours().Where(b => !b.started).ToList())
@@ -58,6 +58,7 @@ namespace UnityEngine.SceneManagement
                 b.started = true;
                 b.Call("Start");
             }
+            input?.Invoke();
             foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList())
                 if (b != null && b.gameObject.activeInHierarchy)
                     b.Call("Update");
