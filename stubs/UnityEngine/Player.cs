@@ -79,9 +79,9 @@ namespace UnityEngine
             return said + Frames(input);
         }
 
-        // One frame, with the input handled in it as the engine's event system does in Update, and the
-        // screen; while a request is under way, frames run until the scripts have
-        // handled its answer, and the screen is printed again.
+        // One frame, with the input handled in it as the event system does in Update, and the screen;
+        // while a request is under way, frames run until the scripts have handled its answer, and the
+        // screen is printed again.
         static string Frames(Action input = null)
         {
             int answers = SceneManager.answersHandled;
