@@ -32,10 +32,10 @@ class OtpRequest
     }
 }
 [System.Serializable]
-class CHangeUSeNameRequest
+class ChangeUserNameRequest
 {
     public string username;
-    public CHangeUSeNameRequest(string username)
+    public ChangeUserNameRequest(string username)
     {
         this.username = username;
     }
@@ -452,7 +452,7 @@ public class APImanager : MonoBehaviour
         isFetching = true;
 
         // check user name
-        string jsonData = JsonUtility.ToJson(new CHangeUSeNameRequest(name));
+        string jsonData = JsonUtility.ToJson(new ChangeUserNameRequest(name));
 
         // Send PUT request
         using (UnityWebRequest www = new UnityWebRequest(baseURL + "/user/me", "PUT"))
