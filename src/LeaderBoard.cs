@@ -89,9 +89,9 @@ public class LeaderBoard : MonoBehaviour
         GameObject leaderBoardItemObject;
         // If the current user is not in the returned list, an extra highlighted row with the
         // server rank goes first.
-        var dbres = leaderBoardResponse.leaderboard.Find(x => x.id == leaderBoardResponse.currentuser.user.id);
+        var listedCurrentUser = leaderBoardResponse.leaderboard.Find(x => x.id == leaderBoardResponse.currentuser.user.id);
 
-        if (dbres == null)
+        if (listedCurrentUser == null)
         {            
             leaderBoardItemObject = Instantiate(leaderBoardItemPrefab,transform); 
 
