@@ -133,7 +133,7 @@ public class LeaderBoard : MonoBehaviour
 
                 leaderBoardItemObject.transform.GetChild(2).GetComponent<Text>().color = Color.yellow;
             }else{
-                leaderBoardItemObject.transform.GetChild(0).GetComponent<Text>().text = (i + 1).ToString() ?? "";
+                leaderBoardItemObject.transform.GetChild(0).GetComponent<Text>().text = (i + 1).ToString();
                 leaderBoardItemObject.transform.GetChild(0).GetComponent<Text>().color = Color.white;
                 
 
